@@ -138,7 +138,7 @@ public class Enemy : MonoBehaviour {
 		// Hits are ignored while spawning or dying, so one kill cannot be counted twice.
 		if(state != STATE.eMOVE) return;
 
-		if(GameController.Instance.state != GameController.STATE.eINGAME) return;
+		if(GameController.Instance.state != GameController.STATE.ePLAY) return;
 
 		if(coll.CompareTag("Weapon")){
 			// A melee hit applies knockback away from the player only when the enemy survives; at
@@ -205,7 +205,7 @@ public class Enemy : MonoBehaviour {
 
 		EffectManager.Instance.CoinDropEffect(posTrans.localPosition, dropCoin);
 
-		if(GameController.Instance.state == GameController.STATE.eINGAME){
+		if(GameController.Instance.state == GameController.STATE.ePLAY){
 			EffectManager.Instance.POLFlyEffect(posTrans.localPosition);
 			ItemManager.Instance.DropItem(posTrans.localPosition);
 		}
