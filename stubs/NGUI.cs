@@ -6,15 +6,10 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     public Color color = Color.white;
-    public int width, height;
 
     public void SetAnchor(GameObject target, int left, int bottom, int right, int top) { }
 
-    public void SetDimensions(int w, int h)
-    {
-        width = w;
-        height = h;
-    }
+    public void SetDimensions(int w, int h) { }
 }
 
 public class UILabel : UIWidget

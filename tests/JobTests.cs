@@ -24,7 +24,7 @@ public class JobTests : Play
     [Fact]
     public void J2_OneMoreEnemyEveryRegenTimerAndEachHuntsThePlayer()
     {
-        GameController gc = StartGame("{\"t0\":0,\"t1\":0,\"t2\":3,\"t3\":0,\"t4\":0,\"t5\":0,\"t6\":0,\"t7\":0,\"t8\":0}");
+        GameController gc = StartGame(Only(3, 3));
         Frames(1);
         Enemy first = Assert.Single(Enemies());
         Frames(gc.regenTimer);
@@ -250,9 +250,7 @@ public class JobTests : Play
     {
         PlayerPrefs.SetInt("coinAmount", 500);
         PlayerPrefs.SetInt("upgrade_2", 9);
-        Engine.LoadScene(1);
-        Frames(1 / 60f);
-        UIController ui = UIController.Instance;
+        UIController ui = OpenLobby();
         UIUpgradeItem meat = ui.upgradeItems[4], magnet = ui.upgradeItems[3];
         Assert.Equal("LOCKED", meat.levelLabel.text);
         Assert.True(magnet.buyBtn.activeSelf);
@@ -275,7 +273,7 @@ public class JobTests : Play
     [Fact]
     public void J12_OptionsToggleShowTheirOffMarksAndAreSaved()
     {
-        Engine.LoadScene(1);
+        OpenLobby();
         OptionSetting option = Object.FindObjectOfType<OptionSetting>();
         option.ChangeFX();
         option.ChangeBGM();

@@ -30,9 +30,9 @@ public abstract class Play
         return condition();
     }
 
-    /// <summary>A sheet of one enemy of the prefab EnemyType{type}.</summary>
-    protected static string Only(int type) =>
-        "{" + string.Join(",", Enumerable.Range(0, 9).Select(i => $"\"t{i}\":{(i == type - 1 ? 1 : 0)}")) + "}";
+    /// <summary>A sheet of count enemies of the prefab EnemyType{type} and no others.</summary>
+    protected static string Only(int type, int count = 1) =>
+        "{" + string.Join(",", Enumerable.Range(0, 9).Select(i => $"\"t{i}\":{(i == type - 1 ? count : 0)}")) + "}";
 
     /// <summary>Scene 0 until wave 1 has begun; a sheet given stands for every enemy sheet.</summary>
     protected static GameController StartGame(string sheet = null)
@@ -41,6 +41,14 @@ public abstract class Play
         if (sheet != null) GameController.Instance.enemySheet = Enumerable.Repeat(sheet, 68).ToArray();
         Frames(2 / 60f);
         return GameController.Instance;
+    }
+
+    /// <summary>Scene 1 after its Start.</summary>
+    protected static UIController OpenLobby()
+    {
+        Engine.LoadScene(1);
+        Frames(1 / 60f);
+        return UIController.Instance;
     }
 
     protected static List<Enemy> Enemies() => Program.Children<Enemy>(GameController.Instance).Where(e => e.isActiveAndEnabled).ToList();

@@ -98,19 +98,18 @@ public class RuleTests : Play
         Assert.Equal($"Watch ad and get {AdController.AdReward} coins!\nWatch it now!", gc.resultPanelDesc.text);
 
         MaxAll(-1, false);
-        while (gc.resultPanelIndex == 8) gc.Result();
+        do gc.Result(); while (gc.resultPanelIndex == 8);
         Assert.Equal("NEW HUNTER!", gc.resultPanelTitle.text);
         Assert.EndsWith($"\n{UIController.OPEN_CHARACTER_FARE} coins left till unlock.", gc.resultPanelDesc.text);
 
         MaxAll(5, true);
         PlayerPrefs.SetInt("coinAmount", 40);
-        while (gc.resultPanelIndex != 5) gc.Result();
+        do gc.Result(); while (gc.resultPanelIndex != 5);
         Assert.Equal("HP MAX UP", gc.resultPanelName.text);
         Assert.Equal("Increases MAX HP.\n60 coins left till upgrade.", gc.resultPanelDesc.text);
         Assert.Equal("Check now", gc.resultPanelBtn.text);
         PlayerPrefs.SetInt("coinAmount", 100);
-        gc.Result();
-        while (gc.resultPanelIndex != 5) gc.Result();
+        do gc.Result(); while (gc.resultPanelIndex != 5);
         Assert.Equal("Upgrade", gc.resultPanelBtn.text);
     }
 
@@ -119,9 +118,8 @@ public class RuleTests : Play
     {
         PlayerPrefs.SetInt("coinAmount", 299);
         PlayerPrefs.SetInt("upgrade_1", 10);
-        Engine.LoadScene(1);
-        Frames(1 / 60f);
-        UIUpgradeItem glove = UIController.Instance.upgradeItems[0], shoes = UIController.Instance.upgradeItems[1];
+        UIController ui = OpenLobby();
+        UIUpgradeItem glove = ui.upgradeItems[0], shoes = ui.upgradeItems[1];
         glove.Upgrade();
         Assert.Equal(0, PlayerPrefs.GetInt("upgrade_0"));
         Assert.Equal("LOCKED", glove.levelLabel.text);
