@@ -15,7 +15,7 @@ public class JobTests : Play
         Frames(1);
         GameController gc = GameController.Instance;
         Assert.Equal(2, gc.player.index);
-        Assert.Equal(gc.startPoint.position.y, gc.player.transform.position.y, 3);
+        Assert.True(Vector3.Distance(gc.startPoint.position, gc.player.transform.position) < 0.001f);
         Assert.Equal(gc.player.maxLife, gc.player.life);
         Assert.Equal("WAVE 1", gc.waveLabel.text);
         Assert.Equal("EnemyType1", Assert.Single(Enemies()).gameObject.name);
