@@ -154,11 +154,12 @@ public class Enemy : MonoBehaviour {
 				Dead();
 		}
 		else if(coll.CompareTag("WeaponB")){
-			// A bullet hit lowers life but never checks for death, so a bullet alone leaves the
-			// enemy alive until a melee hit finishes it.
+			// A bullet hit lowers life without knockback; at zero life or below the enemy dies.
 			coll.gameObject.SetActive(false);
 			life -= GameController.Instance.player.GetDamage();
 			EffectManager.Instance.HitBullet(coll.transform.localPosition, Bullet.TYPE.NORMAL);
+			if(life <= 0)
+				Dead();
 		}
 		else if(coll.CompareTag("Player")){
 			animator.SetBool("isAtk", true);

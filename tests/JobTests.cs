@@ -110,6 +110,14 @@ public class JobTests : Play
         Assert.Equal(enemy.score.ToString(), gc.scoreLabel.text);
         Assert.Equal(enemy.dropCoin.ToString(), gc.coinLabel.text);
         Assert.Equal(1, gc.polCount);
+
+        enemy = Spawned(3, out gc);
+        enemy.life = gc.player.GetDamage();
+        GameObject bullet = new GameObject { tag = "WeaponB" };
+        bullet.AddComponent<Collider2D>().radius = 0.1f;
+        bullet.transform.position = enemy.transform.position;
+        Frames(1 / 60f);
+        Assert.Equal(Enemy.STATE.eDEAD, enemy.state);
     }
 
     [Fact]
