@@ -56,7 +56,7 @@ public class ItemManager : Singleton<ItemManager>
 
 	private void Awake()
 	{
-		itemTrans = base.transform.GetChild(0);
+		itemTrans = transform.GetChild(0);
 		itemEffectSprite = GetComponentInChildren<SpriteRenderer>();
 		itemEffectAnimator = GetComponentInChildren<Animator>();
 		// Slot count is tied to the Item.TYPE values used as indices; each slot loads a prefab
@@ -65,10 +65,10 @@ public class ItemManager : Singleton<ItemManager>
 		affectTimer = new float[items.Length];
 		for (int i = 0; i < items.Length; i++)
 		{
-			GameObject gameObject = Object.Instantiate(Resources.Load(string.Format("object/item_{0}", i))) as GameObject;
-			gameObject.transform.SetParent(base.transform);
-			gameObject.SetActive(false);
-			items[i] = gameObject.GetComponent<Item>();
+			GameObject itemObj = Instantiate(Resources.Load(string.Format("object/item_{0}", i))) as GameObject;
+			itemObj.transform.SetParent(transform);
+			itemObj.SetActive(false);
+			items[i] = itemObj.GetComponent<Item>();
 			affectTimer[i] = 0f;
 		}
 		dropRate = 1;
@@ -215,7 +215,7 @@ public class ItemManager : Singleton<ItemManager>
 
 	public void GetItem(Item.TYPE type)
 	{
-		int num = (int)type;
+		int index = (int)type;
 		if (type == Item.TYPE.HEALTH)
 		{
 			// Heals a fraction of max life, then caps at max. With upgrade level 2 the fraction is
@@ -231,11 +231,11 @@ public class ItemManager : Singleton<ItemManager>
 			magnetSpriteIndex = 0;
 			// Picking up a timed item again restarts its timer at the full duration rather than
 			// adding to what remains.
-			affectTimer[num] = GetItemEffectTime((Item.TYPE)num);
-			activeItemLabel[num].transform.parent.gameObject.SetActive(true);
-			activeItemLabel[num].transform.parent.parent.GetComponent<UIGrid>().Reposition();
+			affectTimer[index] = GetItemEffectTime(type);
+			activeItemLabel[index].transform.parent.gameObject.SetActive(true);
+			activeItemLabel[index].transform.parent.parent.GetComponent<UIGrid>().Reposition();
 		}
-		itemEffectSprite.sprite = itemSprites[num];
+		itemEffectSprite.sprite = itemSprites[index];
 		itemEffectAnimator.Play("getItem");
 	}
 
@@ -248,44 +248,43 @@ public class ItemManager : Singleton<ItemManager>
 			return;
 		}
 		dropRate = 5;
-		int[] array = new int[5];
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		int[] candidates = new int[items.Length];
+		int count = 0;
+		for (int i = 0; i < candidates.Length; i++)
 		{
 			// A type is a candidate only once upgraded at least once. Type 4 is always eligible;
 			// the others are skipped while their effect runs or their pickup is already in the
 			// scene.
 			if (SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", i), 0) > 0 && (i == 4 || (!(affectTimer[i] > 0f) && !items[i].isActiveAndEnabled)))
 			{
-				array[num++] = i;
+				candidates[count++] = i;
 			}
 		}
 		// With nothing eligible the drop is lost, and the counter still resets to 5.
-		if (num > 0)
+		if (count > 0)
 		{
-			int num2 = Random.Range(0, num);
-			items[array[num2]].SetItem(position);
+			items[candidates[Random.Range(0, count)]].SetItem(position);
 		}
 	}
 
 	public float GetItemEffect(Item.TYPE _type)
 	{
-		int @int = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
+		int level = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
 		switch (_type)
 		{
 		case Item.TYPE.POWER:
 			return (!IsEffect(Item.TYPE.POWER)) ? 0 : 1;
 		case Item.TYPE.MOVE_SPEED:
 			// Inactive gives a 1x multiplier; active at level 3 gives 1.5 + 3 * 0.05 = 1.65.
-			return (!IsEffect(Item.TYPE.MOVE_SPEED)) ? 1f : (1.5f + @int * 0.05f);
+			return (!IsEffect(Item.TYPE.MOVE_SPEED)) ? 1f : (1.5f + level * 0.05f);
 		case Item.TYPE.SPIN_SPEED:
-			return (!IsEffect(Item.TYPE.SPIN_SPEED)) ? 1f : (1.5f + @int * 0.05f);
+			return (!IsEffect(Item.TYPE.SPIN_SPEED)) ? 1f : (1.5f + level * 0.05f);
 		case Item.TYPE.MAGNET:
 			// Returns a base of 0.05 even when the magnet is inactive, raised to 0.35 while it is
 			// active.
 			return 0.05f + (IsEffect(Item.TYPE.MAGNET) ? 0.3f : 0f);
 		case Item.TYPE.HEALTH:
-			return 0.2f + @int * 0.05f;
+			return 0.2f + level * 0.05f;
 		default:
 			return 0f;
 		}
@@ -293,22 +292,22 @@ public class ItemManager : Singleton<ItemManager>
 
 	public static float GetItemNextEffect(Item.TYPE _type)
 	{
-		int num = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
+		int level = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
 		// Levels 0 and 1 give the same value, so an un-upgraded item still shows level 1 stats.
-		if (num == 0)
+		if (level == 0)
 		{
-			num++;
+			level++;
 		}
 		switch (_type)
 		{
 		case Item.TYPE.MOVE_SPEED:
-			return 1.5f + (num - 1) * 0.05f;
+			return 1.5f + (level - 1) * 0.05f;
 		case Item.TYPE.SPIN_SPEED:
-			return 1.5f + (num - 1) * 0.05f;
+			return 1.5f + (level - 1) * 0.05f;
 		case Item.TYPE.MAGNET:
-			return 0.55f + (num - 1) * 0.03f;
+			return 0.55f + (level - 1) * 0.03f;
 		case Item.TYPE.HEALTH:
-			return 0.2f + (num - 1) * 0.03f;
+			return 0.2f + (level - 1) * 0.03f;
 		default:
 			return 0f;
 		}
@@ -316,46 +315,46 @@ public class ItemManager : Singleton<ItemManager>
 
 	public static float GetItemEffectTime(Item.TYPE _type)
 	{
-		int num = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
-		if (num == 0)
+		int level = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
+		if (level == 0)
 		{
-			num++;
+			level++;
 		}
 		// Seconds: 10 at level 0 or 1, plus 2 per later level, e.g. level 4 gives 16.
-		return 10 + (num - 1) * 2;
+		return 10 + (level - 1) * 2;
 	}
 
 	public static int GetItemCost(Item.TYPE _type)
 	{
-		int @int = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
-		float num = 0f;
+		int level = SecurePlayerPrefs.GetInt(string.Format("upgrade_{0}", (int)_type), 0);
+		float cost = 0f;
 		switch (_type)
 		{
 		case Item.TYPE.POWER:
-			num = 300f;
+			cost = 300f;
 			break;
 		case Item.TYPE.MOVE_SPEED:
-			num = 200f;
+			cost = 200f;
 			break;
 		case Item.TYPE.SPIN_SPEED:
-			num = 200f;
+			cost = 200f;
 			break;
 		case Item.TYPE.MAGNET:
-			num = 400f;
+			cost = 400f;
 			break;
 		case Item.TYPE.HEALTH:
-			num = 150f;
+			cost = 150f;
 			break;
 		case Item.TYPE.MAX_HP:
-			num = 100f;
+			cost = 100f;
 			break;
 		}
 		// Level 0 costs the base price; otherwise base * level * 1.5, e.g. magnet at level 2 costs
 		// 400 * 3 = 1200. Level 1 costs 1.5x base, more than level 0.
-		if (@int > 0)
+		if (level > 0)
 		{
-			num *= (float)@int * 1.5f;
+			cost *= level * 1.5f;
 		}
-		return (int)num;
+		return (int)cost;
 	}
 }
