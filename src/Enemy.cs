@@ -252,7 +252,7 @@ public class Enemy : MonoBehaviour {
 			if (diff.sqrMagnitude < 0.05f) return;
 		}
 		requests++;
-		PolyNav2D.current.FindPath ((Vector2)posTrans.localPosition, (Vector2)GameController.Instance.player.localTrans.localPosition, SetPath);
+		PolyNav2D.current.FindPath (posTrans.localPosition, GameController.Instance.player.localTrans.localPosition, SetPath);
 	}
 	
 	/// <summary>

@@ -170,7 +170,7 @@ public class GameController : Singleton<GameController> {
         // The player prefab is chosen by the saved character index, with 0 as the default.
         GameObject playerObj = Instantiate((GameObject)Resources.Load(string.Format("pc/Player{0}", SecurePlayerPrefs.GetInt("character", 0))));
         playerObj.transform.SetParent(transform, true);
-        player = playerObj.GetComponent<Player>() as Player;
+        player = playerObj.GetComponent<Player>();
         #endregion
 
         Reset();
@@ -405,7 +405,7 @@ public class GameController : Singleton<GameController> {
         // worldPositionStays is false here, so enemies keep their prefab-local transform under the
         // controller. The player is parented with true instead.
         enemyObj.transform.SetParent(transform, false);
-        Enemy enemy = enemyObj.GetComponent<Enemy>() as Enemy;
+        Enemy enemy = enemyObj.GetComponent<Enemy>();
         enemy.Reset();
         return enemy;
     }

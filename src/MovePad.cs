@@ -48,6 +48,6 @@ public class MovePad : MonoBehaviour
 		lastPos = UICamera.lastWorldPosition;
 		// Stick offset is clamped to 0.1 world units, then scaled so direction has magnitude at
 		// most 1.
-		direction = (Vector3)(Vector2.ClampMagnitude((Vector2)(lastPos - pad.position), 0.1f) * 10f);
+		direction = Vector2.ClampMagnitude(lastPos - pad.position, 0.1f) * 10f;
 	}
 }

@@ -8,7 +8,7 @@ public class POLAnimator : MonoBehaviour
 
 	private void Awake()
 	{
-		localTrans = base.transform;
+		localTrans = transform;
 		animator = GetComponent<Animator>();
 	}
 

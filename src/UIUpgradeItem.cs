@@ -63,7 +63,7 @@ public class UIUpgradeItem : MonoBehaviour {
 			costLabel.text = ItemManager.GetItemCost ((Item.TYPE)index).ToString ();
 			moreCostLabel.text = costLabel.text;
 			//get coin amount for our player
-			int myCoin = (int) SecurePlayerPrefs.GetInt("coinAmount", 0);
+			int myCoin = SecurePlayerPrefs.GetInt("coinAmount", 0);
 			//if we have more or eqal amount of coin we need for the upgrade
 			if(myCoin >= ItemManager.GetItemCost((Item.TYPE)index)){
 				//buy button should be active
@@ -119,7 +119,7 @@ public class UIUpgradeItem : MonoBehaviour {
 
 	public void Upgrade(){
 		//get coin amount
-		int myCoin = (int) SecurePlayerPrefs.GetInt("coinAmount", 0);
+		int myCoin = SecurePlayerPrefs.GetInt("coinAmount", 0);
 		// Coin check comes before the max check, so either shortfall returns without charging or
 		// saving.
 		if (myCoin < ItemManager.GetItemCost ((Item.TYPE)index)){
