@@ -239,8 +239,8 @@ public class GameController : Singleton<GameController> {
         Debug.LogFormat("Wave : {0}, Sheet : {1}", waveCount, sheetNumber);
 
         Dictionary<string, object> data = (Dictionary<string, object>)Json.Deserialize(enemySheet[sheetNumber]);
-        enemyRate = new int[9];
-        for(int i = 0;i < 9;i++) {
+        enemyRate = new int[enemyPool.Length];
+        for(int i = 0;i < enemyRate.Length;i++) {
             // MiniJSON returns whole numbers as long, so the value is parsed as long and then
             // narrowed. Each sheet must hold the keys t0 to t8, or this lookup throws.
             enemyRate[i] = (int)long.Parse(data[string.Format("t{0}", i)].ToString());
