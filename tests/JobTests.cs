@@ -1,4 +1,4 @@
-// One test a job of shared/JOBS.md.
+// One test for each thing the game does.
 using System.Linq;
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -7,7 +7,7 @@ using Xunit;
 public class JobTests : Play
 {
     [Fact]
-    public void J1_StartPlacesTheSavedCharacterAndBeginsWaveOneFromALevelZeroSheet()
+    public void StartPlacesTheSavedCharacterAndBeginsWaveOneFromALevelZeroSheet()
     {
         PlayerPrefs.SetInt("character", 2);
         Engine.LoadScene(0);
@@ -22,7 +22,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J2_OneMoreEnemyEveryRegenTimerAndEachHuntsThePlayer()
+    public void OneMoreEnemyEveryRegenTimerAndEachHuntsThePlayer()
     {
         GameController gc = StartGame(Only(3, 3));
         Frames(1);
@@ -39,7 +39,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J3_EachKindActsItsWay()
+    public void EachKindActsItsWay()
     {
         // 101 chases.
         Enemy chaser = Spawned(1, out GameController gc);
@@ -79,7 +79,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J4_ThePlayerMovesSpinsAndItsWeaponHitsAndKills()
+    public void ThePlayerMovesSpinsAndItsWeaponHitsAndKills()
     {
         Enemy enemy = Spawned(3, out GameController gc);
         Vector3 start = gc.player.localTrans.localPosition;
@@ -121,7 +121,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J5_EnemiesHurtThePlayerAndAtZeroLifeTheResultsOpenThreeSecondsLater()
+    public void EnemiesHurtThePlayerAndAtZeroLifeTheResultsOpenThreeSecondsLater()
     {
         Enemy enemy = Spawned(1, out GameController gc);
         gc.player.atk = 0;
@@ -145,7 +145,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J6_POLBombsEveryEnemyAndTheNextWaveStartsThreeSecondsAfterItsFinish()
+    public void POLBombsEveryEnemyAndTheNextWaveStartsThreeSecondsAfterItsFinish()
     {
         Enemy enemy = Spawned(1, out GameController gc);
         gc.POLGet(gc.polLimit);
@@ -162,7 +162,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J7_AnUpgradedItemDropsIsPickedUpAndRunsForItsTime()
+    public void AnUpgradedItemDropsIsPickedUpAndRunsForItsTime()
     {
         PlayerPrefs.SetInt("upgrade_0", 1);
         Enemy enemy = Spawned(1, out GameController gc);
@@ -185,7 +185,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J8_TheResultsSaveTheBestCoinsAndKillsAndSuggestSomething()
+    public void TheResultsSaveTheBestCoinsAndKillsAndSuggestSomething()
     {
         PlayerPrefs.SetInt("killCount", 99);
         PlayerPrefs.SetInt("coinAmount", 50);
@@ -206,7 +206,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J9_RetryRestartsAfterOneSecond()
+    public void RetryRestartsAfterOneSecond()
     {
         GameController gc = StartGame(Only(1));
         gc.player.life = 0;
@@ -225,7 +225,7 @@ public class JobTests : Play
     [InlineData(2, "upgradePanel")]
     [InlineData(7, "mainPanel")]
     [InlineData(8, "shopPanel")]
-    public void J9_TheResultButtonOpensTheLobbyOnItsPanel(int resultPanelIndex, string panel)
+    public void TheResultButtonOpensTheLobbyOnItsPanel(int resultPanelIndex, string panel)
     {
         GameController gc = StartGame();
         gc.resultPanelIndex = resultPanelIndex;
@@ -237,7 +237,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J10_PauseAndResumeTwiceRestoreTheStateBeforeThePause()
+    public void PauseAndResumeTwiceRestoreTheStateBeforeThePause()
     {
         GameController gc = StartGame();
         gc.POLGet(gc.polLimit);
@@ -254,7 +254,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J11_UpgradeSpendsCoinsRaisesTheLevelAndRefreshesEveryItem()
+    public void UpgradeSpendsCoinsRaisesTheLevelAndRefreshesEveryItem()
     {
         PlayerPrefs.SetInt("coinAmount", 500);
         PlayerPrefs.SetInt("upgrade_2", 9);
@@ -279,7 +279,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J12_OptionsToggleShowTheirOffMarksAndAreSaved()
+    public void OptionsToggleShowTheirOffMarksAndAreSaved()
     {
         OpenLobby();
         OptionSetting option = Object.FindObjectOfType<OptionSetting>();
@@ -296,7 +296,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J13_DraggingTheMovePadSetsADirectionOfAtMostOneAndReleasingCentresIt()
+    public void DraggingTheMovePadSetsADirectionOfAtMostOneAndReleasingCentresIt()
     {
         MovePad pad = StartGame().movePad;
         Drag(pad, new Vector3(0.3f, 0.4f));
