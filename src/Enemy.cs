@@ -189,8 +189,8 @@ public class Enemy : MonoBehaviour {
 
 
 	/// <summary>
-	/// No code shown calls this method, which makes it an animation-event target: eMOVE depends on
-	/// the spawn animation firing it.
+	/// Called by an animation event at the end of the spawn clip: eMOVE depends on the spawn
+	/// animation firing it.
 	/// </summary>
 	void AfterSpawn(){
 		spriteRenderer.sortingOrder = 2;
